@@ -52,6 +52,7 @@ namespace V10CodeUpg
             {
                 // Reads and writes with the pt-PT ANSI code page so bytes round-trip unchanged for
                 // single-byte legacy sources.
+                Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
                 Encoding encoding = Encoding.GetEncoding(CultureInfo.GetCultureInfo("pt-PT").TextInfo.ANSICodePage);
                 
                 string content = File.ReadAllText(filePath, encoding);

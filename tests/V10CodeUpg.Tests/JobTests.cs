@@ -1,5 +1,6 @@
 using System.IO;
 using System.Reflection;
+using System.Text;
 using Xunit;
 
 namespace V10CodeUpg.Tests
@@ -45,6 +46,84 @@ namespace V10CodeUpg.Tests
             }
             Assert.Equal("SalesBE900", File.ReadAllText(Path.Combine(folder, "x.bas")));
             Assert.False(File.Exists(Path.Combine(folder, "x.bas.original")));
+        }
+
+        [Fact]
+        public void OneFileIsUpgradedKeepingItsBytesAndItsFirstBackup()
+        {
+            string folder = ProgramRunner.NewFolder();
+            string file = Path.Combine(folder, "a.bas");
+            string first = "Dim a As SalesBE900 ' ç\r\nDim b As SalesBS900\r\n";
+            File.WriteAllText(file, first, Encoding.Latin1);
+
+            string output = ProgramRunner.Run(folder, "a.bas");
+
+            Assert.Equal(Message("RES_FinishedProcessing") + "\n", output);
+            Assert.Equal(Encoding.Latin1.GetBytes("Dim a As SalesBE100 ' ç\r\nDim b As SalesBS100\r\n"), File.ReadAllBytes(file));
+            Assert.Equal(Encoding.Latin1.GetBytes(first), File.ReadAllBytes(file + ".original"));
+
+            File.WriteAllText(file, "SalesBE900");
+            ProgramRunner.Run(folder, "a.bas");
+
+            Assert.Equal("SalesBE100", File.ReadAllText(file));
+            Assert.Equal(Encoding.Latin1.GetBytes(first), File.ReadAllBytes(file + ".original"));
+        }
+
+        private static string NewTree()
+        {
+            string folder = ProgramRunner.NewFolder();
+            Directory.CreateDirectory(Path.Combine(folder, "tree", "sub"));
+            File.WriteAllText(Path.Combine(folder, "tree", "a.bas"), "SalesBE900");
+            File.WriteAllText(Path.Combine(folder, "tree", "sub", "b.cls"), "SalesBS900");
+            File.WriteAllText(Path.Combine(folder, "tree", "r.vb"), "SalesBE900");
+            File.SetAttributes(Path.Combine(folder, "tree", "r.vb"), FileAttributes.ReadOnly);
+            return folder;
+        }
+
+        [Fact]
+        public void FolderIsUpgradedWithSubfoldersAndReadOnlyFilesUnlessSwitchedOff()
+        {
+            string folder = NewTree();
+            ProgramRunner.RunInTerminal(folder, "tree");
+
+            Assert.Equal("SalesBE100", File.ReadAllText(Path.Combine(folder, "tree", "a.bas")));
+            Assert.Equal("SalesBS100", File.ReadAllText(Path.Combine(folder, "tree", "sub", "b.cls")));
+            Assert.Equal("SalesBE100", File.ReadAllText(Path.Combine(folder, "tree", "r.vb")));
+            Assert.True(File.GetAttributes(Path.Combine(folder, "tree", "r.vb.original")).HasFlag(FileAttributes.ReadOnly));
+
+            folder = NewTree();
+            ProgramRunner.RunInTerminal(folder, "tree", "/n", "/s");
+
+            Assert.Equal("SalesBE100", File.ReadAllText(Path.Combine(folder, "tree", "a.bas")));
+            Assert.Equal("SalesBS900", File.ReadAllText(Path.Combine(folder, "tree", "sub", "b.cls")));
+            Assert.Equal("SalesBE900", File.ReadAllText(Path.Combine(folder, "tree", "r.vb")));
+            Assert.False(File.Exists(Path.Combine(folder, "tree", "r.vb.original")));
+        }
+
+        [Fact]
+        public void OwnRuleFilesReplaceTheBuiltInOnesAndInvalidOnesAddNoRule()
+        {
+            const string invalid = "<ArrayOfPattern><Pattern><Search>(BE</Search><Replace>x</Replace></Pattern></ArrayOfPattern>";
+            string folder = ProgramRunner.NewFolder();
+            File.WriteAllText(Path.Combine(folder, "own.xml"),
+                "<ArrayOfPattern><Pattern><Search>Old</Search><Replace>New</Replace><AppliesTo>txt</AppliesTo></Pattern></ArrayOfPattern>");
+            File.WriteAllText(Path.Combine(folder, "bad.xml"), invalid);
+            File.WriteAllText(Path.Combine(folder, "t.txt"), "Old SalesBE900");
+
+            string output = ProgramRunner.Run(folder, "t.txt", "/x");
+
+            Assert.Equal("New SalesBE900", File.ReadAllText(Path.Combine(folder, "t.txt")));
+            Assert.Contains(Message("RES_ErrorReadingPatternsFile", "bad.xml"), output);
+            Assert.Contains(Message("RES_PatternIsInvalid", "(BE"), output);
+
+            folder = ProgramRunner.NewFolder();
+            File.WriteAllText(Path.Combine(folder, "bad.xml"), invalid);
+            File.WriteAllText(Path.Combine(folder, "a.bas"), "SalesBE900");
+
+            output = ProgramRunner.Run(folder, "a.bas", "/x");
+
+            Assert.Contains(Message("RES_NoPatterns"), output);
+            Assert.Equal("SalesBE900", File.ReadAllText(Path.Combine(folder, "a.bas")));
         }
     }
 }

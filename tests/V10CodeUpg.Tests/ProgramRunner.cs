@@ -34,5 +34,30 @@ namespace V10CodeUpg.Tests
                 return output;
             }
         }
+
+        /// <summary>
+        /// Runs the program in a tmux terminal, since the folder spinner moves the cursor and fails
+        /// when the output is redirected.
+        /// </summary>
+        public static void RunInTerminal(string folder, params string[] args)
+        {
+            string session = Path.GetFileName(folder);
+            string command = "cd '" + folder + "' && LANG=en_US.UTF-8 dotnet '" + programPath + "' " + string.Join(" ", args)
+                + "; tmux -L v10tests wait-for -S " + session;
+            Tmux("new-session", "-d", "-s", session, "-x", "120", "-y", "30", command);
+            Tmux("wait-for", session);
+        }
+
+        private static void Tmux(params string[] args)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("tmux");
+            start.ArgumentList.Add("-L");
+            start.ArgumentList.Add("v10tests");
+            foreach (string arg in args)
+                start.ArgumentList.Add(arg);
+
+            using (Process process = Process.Start(start))
+                process.WaitForExit();
+        }
     }
 }
