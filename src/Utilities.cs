@@ -118,7 +118,7 @@ namespace V10CodeUpg
         {
             try
             {
-                Patterns patterns = new Patterns();
+                Patterns patterns;
 
                 string content = File.ReadAllText(filePath);
 
@@ -155,7 +155,7 @@ namespace V10CodeUpg
         {
             try
             {
-                Patterns patterns = new Patterns();
+                Patterns patterns;
 
                 string content;
                 using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
