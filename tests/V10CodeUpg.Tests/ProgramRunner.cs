@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 
 namespace V10CodeUpg.Tests
 {
@@ -37,27 +38,23 @@ namespace V10CodeUpg.Tests
 
         /// <summary>
         /// Runs the program in a tmux terminal, since the folder spinner moves the cursor and fails
-        /// when the output is redirected.
+        /// when the output is redirected. Each run has a tmux server of its own, as a shared one may
+        /// still be shutting down after the previous run, and the run ends when the terminal's
+        /// command has written a marker file.
         /// </summary>
         public static void RunInTerminal(string folder, params string[] args)
         {
-            string session = Path.GetFileName(folder);
+            string done = Path.Combine(folder, "done");
             string command = "cd '" + folder + "' && LANG=en_US.UTF-8 dotnet '" + programPath + "' " + string.Join(" ", args)
-                + "; tmux -L v10tests wait-for -S " + session;
-            Tmux("new-session", "-d", "-s", session, "-x", "120", "-y", "30", command);
-            Tmux("wait-for", session);
-        }
-
-        private static void Tmux(params string[] args)
-        {
+                + "; touch '" + done + "'";
             ProcessStartInfo start = new ProcessStartInfo("tmux");
-            start.ArgumentList.Add("-L");
-            start.ArgumentList.Add("v10tests");
-            foreach (string arg in args)
+            foreach (string arg in new[] { "-L", Path.GetFileName(folder), "new-session", "-d", "-x", "120", "-y", "30", command })
                 start.ArgumentList.Add(arg);
 
             using (Process process = Process.Start(start))
                 process.WaitForExit();
+            for (int waited = 0; !File.Exists(done) && waited < 60000; waited += 100)
+                Thread.Sleep(100);
         }
     }
 }
